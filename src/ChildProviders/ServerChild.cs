@@ -1,0 +1,192 @@
+using JaldeMex.ConfigBrowseProvider.Entities;
+using JaldeMex.ConfigBrowseProvider.Interfaces;
+using JaldeMex.ConfigBrowseProvider.NodeProviders;
+using JaldeMex.ConfigBrowseProvider.Utilities;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using JaldeMex.CitectIDE.Asb.Web.CommonV1;
+using JaldeMex.Common.ThrowHelper;
+using JaldeMex.SCADASystem;
+
+namespace JaldeMex.ConfigBrowseProvider.ChildProviders
+{
+    public class ServerChild : BaseChild
+    {
+        public ServerChild()
+        {
+            // Empty constructor for when we just want to retrieve the node children without an instance of Node Store
+        }
+
+        public ServerChild(INodeStore root): base(root)
+        {
+        }
+
+        public override IReadOnlyCollection<Node> GetChildren(INodeInfoProvider nodeInfoProvider, IDbProvider dbProvider)
+        {
+            ThrowHelper.ThrowIfArgumentNull(nodeInfoProvider, "nodeInfoProvider");
+            ThrowHelper.ThrowIfArgumentNull(dbProvider, "iDbProvider");
+
+            var children = new List<Node>();
+            var childSelector = dbProvider.Where;
+            var parentNode = dbProvider.BaseProjectNode;
+            var system = nodeInfoProvider.ScadaSystem;
+            IReadOnlyCollection<IProjectTree> prjTree;
+            system.GetProjectTrees(out prjTree);
+            // Loads the base project and every project it includes, found by walking its tree
+            // depth first. First throws if no tree has the base project's name, compared ignoring
+            // case.
+            List<string> projectList = prjTree.First(x => x.ProjectName.Equals(parentNode.Name, StringComparison.OrdinalIgnoreCase)).DepthFirstTraversal().Select(x => x.ProjectName).ToList();
+            const string serverAlarmRepository = "almsrv";
+            IReadOnlyCollection<IEntity> entity;
+            system.GetRepository(serverAlarmRepository)
+                .GetAllEntities(projectList, out entity)
+                .Check();
+
+            // This subscribes on every call and never unsubscribes, so calling GetChildren
+            // repeatedly adds the handler again and each change then runs EntityChanged once per
+            // subscription.
+            system.EntityChangedEvent += EntityChanged;
+
+            // Only records accepted by the provider's Where filter become nodes. The node and the
+            // entity both take their name from the record, and the entity is built for the
+            // record's own project, which may be an included project rather than the base one.
+            children.AddRange(from server in entity
+                              where childSelector(server)
+                              select new ServerNode(dbProvider.HierarchyProvider, nodeInfoProvider, ((server["Name"].Value)).ToString(), parentNode, AlarmServerEntity.EntityTypeName, new AlarmServerEntity(((server["ProjectName"].Value)).ToString())
+                              {
+                                  Name = ((server["Name"].Value)).ToString(),
+                                  Cluster = ((server["Cluster"].Value)).ToString(),
+                                  Comment = ((server["Comment"].Value)).ToString(), 
+                                  LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull("2076"), 
+                                  NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
+                                  ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull("Primary"),
+                                  ServerPort = server["PubPort"].Value.ToString().GetDefaultIfEmptyOrNull("2080"),
+                                  DbPort = server["DbPort"].Value.ToString().GetDefaultIfEmptyOrNull("5482"),
+                                  ExtendedMemory = server["ExtMem"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE")
+                              }, server));
+            // The I/O server repository names its ports differently: Port is the server port and
+            // PeerPort the legacy port, the reverse of the alarm server's Port and PubPort.
+            const string serverIoRepository = "scanner";
+            system.GetRepository(serverIoRepository)
+                .GetAllEntities(projectList, out entity)
+                .Check();
+            // Unlike the other server types, I/O server nodes are given null instead of the source
+            // record.
+            children.AddRange(from server in entity
+                              where childSelector(server)
+                              select new ServerNode(dbProvider.HierarchyProvider, nodeInfoProvider, ((server["Name"].Value)).ToString(), parentNode, IOServerEntity.EntityTypeName, new IOServerEntity(((server["ProjectName"].Value)).ToString())
+                              {
+                                  Name = ((server["Name"].Value)).ToString(),
+                                  Cluster = ((server["Cluster"].Value)).ToString(),
+                                  Comment = ((server["Comment"].Value)).ToString(),
+                                  ServerPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull("2082"),
+                                  LegacyPort = server["PeerPort"].Value.ToString().GetDefaultIfEmptyOrNull("2078"),
+                                  NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
+                              }, null));
+
+            // Report and trend servers read their server port from PfPort, and each type has its
+            // own default ports.
+            const string serverReportRepository = "repsrv";
+            system.GetRepository(serverReportRepository)
+                .GetAllEntities(projectList, out entity)
+                .Check();
+            children.AddRange(from server in entity
+                              where childSelector(server)
+                              select new ServerNode(dbProvider.HierarchyProvider, nodeInfoProvider, ((server["Name"].Value)).ToString(), parentNode, ReportServerEntity.EntityTypeName, new ReportServerEntity(((server["ProjectName"].Value)).ToString())
+                              {
+                                  Name = ((server["Name"].Value)).ToString(),
+                                  Cluster = ((server["Cluster"].Value)).ToString(),
+                                  Comment = ((server["Comment"].Value)).ToString(),
+                                  LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull("2075"),
+                                  NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
+                                  ServerPort = server["PfPort"].Value.ToString().GetDefaultIfEmptyOrNull("2084"),
+                                  ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull("Primary"),
+                              }, server));
+
+            const string serverTrendRepository = "trnsrv";
+            system.GetRepository(serverTrendRepository)
+                .GetAllEntities(projectList, out entity)
+                .Check();
+            children.AddRange(from server in entity
+                               where childSelector(server)
+                               select new ServerNode(dbProvider.HierarchyProvider, nodeInfoProvider, ((server["Name"].Value)).ToString(), parentNode, TrendServerEntity.EntityTypeName, new TrendServerEntity(((server["ProjectName"].Value)).ToString())
+                               {
+                                   Name = ((server["Name"].Value)).ToString(),
+                                   Cluster = ((server["Cluster"].Value)).ToString(),
+                                   Comment = ((server["Comment"].Value)).ToString(),
+                                   LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull("2077"),
+                                   NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
+                                   ServerPort = server["PfPort"].Value.ToString().GetDefaultIfEmptyOrNull("2085"),
+                                   ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull("Primary")
+                               }, server));
+
+            // Web-service servers have no Cluster, and their certificate and CtApi address are
+            // copied without any default.
+            const string serverEwsRepository = "ewssrv";
+            system.GetRepository(serverEwsRepository)
+                .GetAllEntities(projectList, out entity)
+                .Check();
+            children.AddRange(from server in entity
+                              where childSelector(server)
+                              select new ServerNode(dbProvider.HierarchyProvider, nodeInfoProvider, ((server["Name"].Value)).ToString(), parentNode, EwsServerEntity.EntityTypeName, new EwsServerEntity(((server["ProjectName"].Value)).ToString())
+                              {
+                                  Name = ((server["Name"].Value)).ToString(),
+                                  Comment = ((server["Comment"].Value)).ToString(),
+                                  NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
+                                  ServerPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull("2086"),
+                                  Certificate = ((server["Cert"].Value)).ToString(),
+                                  CtApiAddress = ((server["CtApiAddr"].Value)).ToString()
+                              }, server));
+
+            // OPC servers carry flags and a hierarchy style rather than ports. Every flag defaults
+            // to "FALSE" and the hierarchy defaults to "Flat".
+            const string serverOpcRepository = "opcsrv";
+            system.GetRepository(serverOpcRepository)
+                .GetAllEntities(projectList, out entity)
+                .Check();
+            children.AddRange(from server in entity
+                              where childSelector(server)
+                              select new ServerNode(dbProvider.HierarchyProvider, nodeInfoProvider, server["Name"].Value.ToString(), parentNode, OpcServerEntity.EntityTypeName, new OpcServerEntity(((server["ProjectName"].Value)).ToString())
+                              {
+                                  Name = ((server["Name"].Value)).ToString(),
+                                  Comment = ((server["Comment"].Value)).ToString(),
+                                  NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
+                                  CtrlMode = server["CtrlMode"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
+                                  Field = server["Field"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
+                                  Hierarchy = server["Hierarchy"].Value.ToString().GetDefaultIfEmptyOrNull("Flat"),
+                                  Override = server["Override"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
+                                  OverrideMode = server["OvrdMode"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
+                                  Status = server["Status"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
+                                  Valid = server["Valid"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
+                              }, server));
+            // The order is fixed: alarm, I/O, report, trend, web-service, then OPC, each type in
+            // the order its repository returned the records.
+            return children;
+        }
+
+        /// <summary>
+        /// A change to any of the six server repositories marks every root project tree as dirty so
+        /// the tree is rebuilt. The change is not limited to the project it came from. Changes to
+        /// other repositories are ignored.
+        /// </summary>
+        private void EntityChanged(object sender, EntityChangedEventArgs args)
+        {
+            // Repository names are compared ignoring case, so these upper-case names match the
+            // lower-case ones used when loading.
+            if (string.Equals(args.RepositoryRef, "ALMSRV", StringComparison.OrdinalIgnoreCase) 
+                || string.Equals(args.RepositoryRef, "SCANNER", StringComparison.OrdinalIgnoreCase)
+                || string.Equals(args.RepositoryRef, "REPSRV", StringComparison.OrdinalIgnoreCase)
+                || string.Equals(args.RepositoryRef, "TRNSRV", StringComparison.OrdinalIgnoreCase)
+                || string.Equals(args.RepositoryRef, "EWSSRV", StringComparison.OrdinalIgnoreCase)
+                || string.Equals(args.RepositoryRef, "OPCSRV", StringComparison.OrdinalIgnoreCase))
+            {
+                var projectNodes = GetRootProjectsNodes();
+                foreach (var projectNode in projectNodes)
+                {
+                    projectNode.AreNodesDirty = true;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using JaldeMex.CitectIDE.Asb.Web.Commons.ConfigClient;
+
+namespace JaldeMex.ConfigBrowseProvider.Entities
+{
+    public class TrendServerEntity : ServerEntity
+    {
+        public TrendServerEntity(string projectName)
+            : base(projectName, "TRNSRV.DBF")
+        {
+        }
+
+        public static string EntityTypeName
+        {
+            get { return "Vjc.Config.TrendServerEntity"; }
+        }
+    }
+}
