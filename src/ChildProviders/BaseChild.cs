@@ -1,4 +1,4 @@
-using JaldeMex.TorlerenIDE.Asb.Web.CommonV1;
+using JaldeMex.CitectIDE.Asb.Web.CommonV1;
 using JaldeMex.ConfigBrowseProvider.Interfaces;
 using JaldeMex.ConfigBrowseProvider.NodeProviders;
 using System.Collections.Generic;

@@ -55,7 +55,7 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                 }, cluster)));
 
             //Add toss node
-            retVal.Add(new ClusterNode(dbProvider.HierarchyProvider, nodeInfoProvider, string.Empty, baseProjectNode, ClusterEntity.EntityTypeName, new ClusterEntity("")));
+            retVal.Add(new ClusterNode(dbProvider.HierarchyProvider, nodeInfoProvider, string.Empty, baseProjectNode, ClusterEntity.EntityTypeName, new ClusterEntity(""), null));
 
             // Every node gets the same list as its contextual nodes, including the empty-name
             // node.

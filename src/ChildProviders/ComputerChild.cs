@@ -1,4 +1,4 @@
-using JaldeMex.TorlerenIDE.Asb.Web.CommonV1;
+using JaldeMex.CitectIDE.Asb.Web.CommonV1;
 using JaldeMex.Common.ThrowHelper;
 using JaldeMex.ConfigBrowseProvider.Entities;
 using JaldeMex.ConfigBrowseProvider.Interfaces;

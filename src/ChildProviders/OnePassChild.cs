@@ -4,12 +4,11 @@ using System.Linq;
 using JaldeMex.CitectIDE.Asb.Web.CommonV1;
 using JaldeMex.Common.ThrowHelper;
 using JaldeMex.ConfigBrowseProvider.Entities;
-using JaldeMex.ConfigBrowseProvider.HierarchyProviders.ChildSelectors;
+using static JaldeMex.ConfigBrowseProvider.HierarchyProviders.ChildSelectors;
 using JaldeMex.ConfigBrowseProvider.Interfaces;
 using JaldeMex.ConfigBrowseProvider.NodeProviders;
 using JaldeMex.ConfigBrowseProvider.Utilities;
 using JaldeMex.SCADASystem;
-using JaldeMex.SCADASystem.Utilities;
 
 namespace JaldeMex.ConfigBrowseProvider.ChildProviders
 {

@@ -1,4 +1,3 @@
-using JaldeMex.CitectIDE.Asb.Web.Commons.ConfigClient;
 
 namespace JaldeMex.ConfigBrowseProvider.Entities
 {

@@ -1,4 +1,3 @@
-using JaldeMex.CitectIDE.Asb.Web.Commons.ConfigClient;
 using JaldeMex.ConfigBrowseProvider.Interfaces;
 using JaldeMex.Common.ThrowHelper;
 using JaldeMex.SCADASystem;

@@ -1,6 +1,5 @@
 using Citect.Platform.Logging;
 using JaldeMex.CitectIDE.Asb.Web.CommonV1;
-using JaldeMex.CitectIDE.Asb.Web.ProviderV1;
 using JaldeMex.ConfigBrowseProvider.Interfaces;
 using JaldeMex.ConfigBrowseProvider.NodeProviders;
 using JaldeMex.ConfigBrowseProvider.Utilities;

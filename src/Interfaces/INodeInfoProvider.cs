@@ -2,6 +2,7 @@ using System;
 
 using JaldeMex.Common.FileWatcher;
 using JaldeMex.Common.IniFile;
+using JaldeMex.SCADASystem;
 
 namespace JaldeMex.ConfigBrowseProvider.Interfaces
 {
@@ -25,5 +26,10 @@ namespace JaldeMex.ConfigBrowseProvider.Interfaces
 		/// Factory nodes use to create the file watchers that mark them dirty.
 		/// </summary>
 		IFileWatcherFactory FileWatcherFactory { get; }
+
+		/// <summary>
+		/// SCADA system the child providers read the project tables from.
+		/// </summary>
+		ISystem ScadaSystem { get; }
 	}
 }

@@ -1,0 +1,76 @@
+// Stand-in for the configuration IDE's browse contracts (JaldeMex.CitectIDE.Asb.*) and the
+// editor's I/O device browse record: the plain types the plug-in implements or hands back.
+using System.Collections.Generic;
+using JaldeMex.CitectIDE.Asb.Core.Model;
+using JaldeMex.CitectIDE.Asb.Web.CommonV1;
+
+namespace JaldeMex
+{
+    /// <summary>
+    /// Record the editor fills when it browses the data sources of an I/O device.
+    /// </summary>
+    public class IODeviceBrowseRec
+    {
+    }
+}
+
+namespace JaldeMex.CitectIDE.Asb.Core.Model
+{
+    public interface IFilterOptions
+    {
+    }
+}
+
+namespace JaldeMex.CitectIDE.Asb.Web.CommonV1
+{
+    public class Node
+    {
+        private IList<Node> children = new List<Node>();
+
+        public ulong Id { get; set; }
+        public string Name { get; set; }
+        public object Entity { get; set; }
+        public string EntityType { get; set; }
+        public object DynamicEntity { get; set; }
+
+        /// <summary>
+        /// Keeps its own list of what it is given, so children can be appended afterwards.
+        /// </summary>
+        public IList<Node> Children
+        {
+            get { return children; }
+            set { children = value == null ? null : new List<Node>(value); }
+        }
+    }
+
+    public class Hierarchy
+    {
+        public string Name { get; set; }
+        public string Namespace { get; set; }
+        public Node RootNode { get; set; }
+    }
+
+    public class EntityDefinition
+    {
+        public string Name { get; set; }
+    }
+}
+
+namespace JaldeMex.CitectIDE.Asb.Browse.ProviderV1
+{
+    public interface IBrowseProvider
+    {
+        IReadOnlyCollection<EntityDefinition> GetEntityDefinitions();
+        IReadOnlyCollection<object> GetEntities(string entityTypeName, IFilterOptions filterOptions);
+        object GetEntity(string entityTypeName, string id);
+        string CreateEntity(string entityTypeName, object requestEntity);
+        bool ReplaceEntity(string entityTypeName, object requestEntity);
+        bool ReplaceEntity(string entityTypeName, string id, object requestEntity);
+        string CreateFileEntity(string entityTypeName, string tempFileName, string fileName);
+        bool DeleteEntity(string entityTypeName, string id);
+        string GetFileUploadLocation(string entityTypeName);
+        IReadOnlyCollection<Hierarchy> GetHierarchies();
+        Node GetNode(ulong id, bool fillUserData, bool allDescendants);
+        object GetNodeDetail(ulong id, bool fillUserData);
+    }
+}
