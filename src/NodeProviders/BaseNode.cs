@@ -48,6 +48,7 @@ namespace JaldeMex.ConfigBrowseProvider.NodeProviders
 			// Id comes from the provider using the runtime type and Key, so two node types with
 			// the same name get separate ids.
 			Id = nodeInfoProvider.GetId( hierarchyProvider, GetType(), Key );
+			Name = nodeName;
 
 			// Children starts empty so GetNodes and callers never see null before the first load.
 			Children = new Node[] { };
@@ -72,6 +73,7 @@ namespace JaldeMex.ConfigBrowseProvider.NodeProviders
 			HierarchyProvider = hierarchyProvider;
 			Key = nodeName;
 			Id = nodeInfoProvider.GetId( hierarchyProvider, GetType(), Key );
+			Name = nodeName;
 
 			FileWatcherFactory = fileWatcherFactory;
 			IniFile = iniFile;
