@@ -4,7 +4,7 @@ namespace JaldeMex.ConfigBrowseProvider.Entities
     public class AlarmServerEntity : ServerEntity
     {
         public AlarmServerEntity(string projectName)
-            : base(projectName, "ALMSERV.DBF")
+            : base(projectName, "ALMSRV.DBF")
         {
         }
 
