@@ -71,7 +71,7 @@ namespace JaldeMex.SCADASystem
             this.iniPath = iniPath;
         }
 
-        internal static bool Print(string window, string method, params object[] arguments)
+        internal static bool PrintCall(string window, string method, params object[] arguments)
         {
             Console.WriteLine("{0}.{1}({2})", window, method, string.Join(", ", arguments));
             return true;
@@ -79,7 +79,7 @@ namespace JaldeMex.SCADASystem
 
         private static bool Print(string method, params object[] arguments)
         {
-            return Print("Explorer", method, arguments);
+            return PrintCall("Explorer", method, arguments);
         }
 
         public IntPtr BlockWaitInitialise()
@@ -149,7 +149,7 @@ namespace JaldeMex.SCADASystem
 
         private static bool Print(string method, params object[] arguments)
         {
-            return CtExplorerWrapper.Print("Editor", method, arguments);
+            return CtExplorerWrapper.PrintCall("Editor", method, arguments);
         }
 
         public void BlockWaitInitialise(IntPtr initialisePacket)
