@@ -183,6 +183,11 @@ namespace JaldeMex.SCADASystem
         public ErrorCode ErrorCode { get; private set; }
         public string Message { get; private set; }
 
+        public override string ToString()
+        {
+            return Message.Length == 0 ? ErrorCode.ToString() : ErrorCode + ": " + Message;
+        }
+
         public static IError Ok(string message = "")
         {
             return new Error(ErrorCode.None, message);

@@ -144,7 +144,7 @@ namespace JaldeMex.ConfigBrowseProvider.Actions
                     {
                         new ActionParameterDefinition {Name = "ActiveProject"},
                         new ActionParameterDefinition {Name = DescriptionParameter, DefaultValue = ""},
-                        new ActionParameterDefinition {Name = VersionParameter, DefaultValue = "1"}
+                        new ActionParameterDefinition {Name = VersionParameter, DefaultValue = "1.0"}
                     }
                 };
             }
@@ -163,7 +163,7 @@ namespace JaldeMex.ConfigBrowseProvider.Actions
                 var tuples = Definition.Parameters.Zip(parameters, (defParam, param) => Tuple.Create(defParam.Name, param)).ToArray();
                 projectname = (string)(tuples.Where(p => p.Item1 == "ActiveProject").Select(p => p.Item2).FirstOrDefault() ?? projectname);
                 description = (string)(tuples.Where(p => p.Item1 == DescriptionParameter).Select(p => p.Item2).FirstOrDefault() ?? description);
-                // A null value keeps the previous empty string, not the declared default of "1".
+                // A null value keeps the previous empty string, not the declared default of "1.0".
                 version = (string)(tuples.Where(p => p.Item1 == VersionParameter).Select(p => p.Item2).FirstOrDefault() ?? version);
             }
 

@@ -21,9 +21,9 @@ namespace JaldeMex.ConfigBrowseProvider.Tests
 
         private void AssertCall(string expectedLine, object expectedResult, string id, params object[] parameters)
         {
-            OperationStatus status = null;
-            var output = SampleFixture.Output(() => status = sample.Execute(id, parameters));
-            Assert.Equal(expectedLine, output.TrimEnd('\n'));
+            string output;
+            var status = sample.Execute(out output, id, parameters);
+            Assert.Equal(expectedLine, output);
             Assert.Equal(expectedResult, status.Result);
         }
 

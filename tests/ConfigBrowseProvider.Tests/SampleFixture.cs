@@ -53,23 +53,22 @@ namespace JaldeMex.ConfigBrowseProvider.Tests
         }
 
         /// <summary>
-        /// What the call writes to standard output.
+        /// Executes the action, giving what it wrote to standard output.
         /// </summary>
-        public static string Output(Action call)
+        public OperationStatus Execute(out string output, string id, params object[] parameters)
         {
             var original = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(output);
+            var writer = new StringWriter();
+            Console.SetOut(writer);
             try
             {
-                call();
+                return Execute(id, parameters);
             }
             finally
             {
                 Console.SetOut(original);
+                output = writer.ToString().TrimEnd('\n');
             }
-
-            return output.ToString();
         }
 
         public ulong Root(string hierarchy)
