@@ -16,7 +16,7 @@ namespace JaldeMex.ConfigBrowseProvider.Tests
     /// A copy of the sample installation in a temporary folder, with an ini naming its real
     /// folders, and one plug-in initialized on it as the host does.
     /// </summary>
-    public class SampleFixture
+    public class SampleFixture : IDisposable
     {
         public SampleFixture()
         {
@@ -99,6 +99,11 @@ namespace JaldeMex.ConfigBrowseProvider.Tests
         {
             return string.Concat(Browse.GetNode(id, false, false).Children.Select(child =>
                 indent + child.Name + "\n" + Tree(child.Id, indent + "  ")));
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(Folder, true);
         }
 
         private static void Copy(string source, string target)
