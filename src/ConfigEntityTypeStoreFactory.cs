@@ -72,11 +72,13 @@ namespace JaldeMex.ConfigBrowseProvider
             foreach (var projectPath in projectPaths)
             {
                 var projectName = Path.GetFileName(projectPath.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
-                foreach (var record in DbfTable.Read(Path.Combine(projectPath, create(projectName).DbfFileName), encoding))
+                var template = create(projectName);
+                var defaults = typeof(DefaultEntityValues).GetNestedType(template.GetType().Name.Replace("Entity", string.Empty));
+                var properties = template.GetType().GetProperties().Where(p => p.DeclaringType != typeof(Entity) && p.PropertyType == typeof(string) && p.CanWrite).ToList();
+                foreach (var record in DbfTable.Read(Path.Combine(projectPath, template.DbfFileName), encoding))
                 {
                     var entity = create(projectName);
-                    var defaults = typeof(DefaultEntityValues).GetNestedType(entity.GetType().Name.Replace("Entity", string.Empty));
-                    foreach (var property in entity.GetType().GetProperties().Where(p => p.DeclaringType != typeof(Entity) && p.PropertyType == typeof(string) && p.CanWrite))
+                    foreach (var property in properties)
                     {
                         string column, value;
                         record.TryGetValue(columns.TryGetValue(property.Name, out column) ? column : property.Name, out value);

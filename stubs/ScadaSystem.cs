@@ -323,13 +323,13 @@ namespace JaldeMex.SCADASystem
                 return new Error(ErrorCode.Failure, "No update given.");
             }
 
-            var table = Table(update.ProjectName, update.RepositoryRef);
-            if (table == null)
+            var project = FindProject(update.ProjectName);
+            if (project == null)
             {
                 return Error.UnknownProject(update.ProjectName);
             }
 
-            table.AddRange(update.Records.Select(fields => WithProjectName(update.RepositoryRef, fields, FindProject(update.ProjectName))));
+            Table(project, update.RepositoryRef).AddRange(update.Records.Select(fields => WithProjectName(update.RepositoryRef, fields, project)));
             RaiseEntityChanged(update.RepositoryRef);
             return Error.Ok();
         }
@@ -368,16 +368,10 @@ namespace JaldeMex.SCADASystem
         }
 
         /// <summary>
-        /// The project's table, read on first use; null for an unknown project.
+        /// The project's table, read on first use.
         /// </summary>
-        private List<IEntity> Table(string projectName, string repositoryName)
+        private List<IEntity> Table(IEntity project, string repositoryName)
         {
-            var project = FindProject(projectName);
-            if (project == null)
-            {
-                return null;
-            }
-
             var key = project["ProjectName"] + "\n" + repositoryName;
             List<IEntity> table;
             if (!tables.TryGetValue(key, out table))
@@ -402,7 +396,7 @@ namespace JaldeMex.SCADASystem
         {
             var projectName = project["ProjectName"].ToString();
             var pathHere = path.Concat(new[] { projectName }).ToList();
-            var includes = Table(projectName, "include")
+            var includes = Table(project, "include")
                 .Select(include => FindProject(include["Name"].ToString()))
                 .Where(included => included != null && !pathHere.Contains(included["ProjectName"].ToString(), StringComparer.OrdinalIgnoreCase));
             return new ProjectTree(projectName, includes.Select(included => BuildTree(included, pathHere)));
@@ -434,14 +428,14 @@ namespace JaldeMex.SCADASystem
                 records = all;
                 foreach (var projectName in projectNames)
                 {
-                    var table = system.Table(projectName, name);
-                    if (table == null)
+                    var project = system.FindProject(projectName);
+                    if (project == null)
                     {
                         records = new IEntity[0];
                         return Error.UnknownProject(projectName);
                     }
 
-                    all.AddRange(table);
+                    all.AddRange(system.Table(project, name));
                 }
 
                 return Error.Ok();
