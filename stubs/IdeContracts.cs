@@ -25,22 +25,12 @@ namespace JaldeMex.CitectIDE.Asb.Web.CommonV1
 {
     public class Node
     {
-        private IList<Node> children = new List<Node>();
-
         public ulong Id { get; set; }
         public string Name { get; set; }
         public object Entity { get; set; }
         public string EntityType { get; set; }
         public object DynamicEntity { get; set; }
-
-        /// <summary>
-        /// Keeps its own list of what it is given, so children can be appended afterwards.
-        /// </summary>
-        public IList<Node> Children
-        {
-            get { return children; }
-            set { children = value == null ? null : new List<Node>(value); }
-        }
+        public IList<Node> Children { get; set; } = new List<Node>();
     }
 
     public class Hierarchy

@@ -207,11 +207,6 @@ namespace JaldeMex.SCADASystem
         }
 
         public object Value { get; private set; }
-
-        public override string ToString()
-        {
-            return (string)Value;
-        }
     }
 
     internal class Record : DynamicObject, IEntity
@@ -364,7 +359,7 @@ namespace JaldeMex.SCADASystem
 
         private IEntity FindProject(string projectName)
         {
-            return Projects.FirstOrDefault(project => string.Equals(project["ProjectName"].ToString(), projectName, StringComparison.OrdinalIgnoreCase));
+            return Projects.FirstOrDefault(project => string.Equals(project["ProjectName"].Value.ToString(), projectName, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>
@@ -372,11 +367,11 @@ namespace JaldeMex.SCADASystem
         /// </summary>
         private List<IEntity> Table(IEntity project, string repositoryName)
         {
-            var key = project["ProjectName"] + "\n" + repositoryName;
+            var key = project["ProjectName"].Value + "\n" + repositoryName;
             List<IEntity> table;
             if (!tables.TryGetValue(key, out table))
             {
-                var path = Path.Combine(project["Path"].ToString(), repositoryName.ToUpperInvariant() + ".DBF");
+                var path = Path.Combine(project["Path"].Value.ToString(), repositoryName.ToUpperInvariant() + ".DBF");
                 tables[key] = table = DbfFile.Read(path, encoding).Select(row => WithProjectName(repositoryName, row, project)).ToList();
             }
 
@@ -385,7 +380,7 @@ namespace JaldeMex.SCADASystem
 
         private static IEntity WithProjectName(string repositoryName, IDictionary<string, string> fields, IEntity project)
         {
-            return new Record(repositoryName, new Dictionary<string, string>(fields) { ["ProjectName"] = project["ProjectName"].ToString() });
+            return new Record(repositoryName, new Dictionary<string, string>(fields) { ["ProjectName"] = project["ProjectName"].Value.ToString() });
         }
 
         /// <summary>
@@ -394,11 +389,11 @@ namespace JaldeMex.SCADASystem
         /// </summary>
         private IProjectTree BuildTree(IEntity project, IEnumerable<string> path)
         {
-            var projectName = project["ProjectName"].ToString();
+            var projectName = project["ProjectName"].Value.ToString();
             var pathHere = path.Concat(new[] { projectName }).ToList();
             var includes = Table(project, "include")
-                .Select(include => FindProject(include["Name"].ToString()))
-                .Where(included => included != null && !pathHere.Contains(included["ProjectName"].ToString(), StringComparer.OrdinalIgnoreCase));
+                .Select(include => FindProject(include["Name"].Value.ToString()))
+                .Where(included => included != null && !pathHere.Contains(included["ProjectName"].Value.ToString(), StringComparer.OrdinalIgnoreCase));
             return new ProjectTree(projectName, includes.Select(included => BuildTree(included, pathHere)));
         }
 
@@ -443,7 +438,7 @@ namespace JaldeMex.SCADASystem
 
             public IError GetAllEntities(out IReadOnlyCollection<IEntity> records)
             {
-                return GetAllEntities(system.Projects.Select(project => project["ProjectName"].ToString()).ToList(), out records);
+                return GetAllEntities(system.Projects.Select(project => project["ProjectName"].Value.ToString()).ToList(), out records);
             }
         }
     }

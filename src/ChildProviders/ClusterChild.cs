@@ -43,7 +43,8 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                             .GetAllEntities(projectsInProject, out allClusters)
                             .Check();
 
-            // Every GetChildren call adds another subscription to the event.
+            // Removed before it is added, so repeated calls keep one subscription to the event.
+            rootNodeStore.ScadaSystem.EntityChangedEvent -= EntityChanged;
             rootNodeStore.ScadaSystem.EntityChangedEvent += EntityChanged;
 
             retVal.AddRange(allClusters.Select(cluster => new ClusterNode(dbProvider.HierarchyProvider, nodeInfoProvider,

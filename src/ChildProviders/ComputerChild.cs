@@ -36,7 +36,8 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                 .First(x => x.ProjectName.Equals(projectNode.Name, StringComparison.OrdinalIgnoreCase)).DepthFirstTraversal().Select(x => x.ProjectName).ToList();
             IReadOnlyCollection<IEntity> computerEntities;
             scadaSystem.GetRepository("computer").GetAllEntities(projectTreeNames, out computerEntities).Check();
-            // Subscribes on every call, so each call adds another handler to the same event.
+            // Removed before it is added, so repeated calls keep one subscription to the event.
+            scadaSystem.EntityChangedEvent -= EntityChanged;
             scadaSystem.EntityChangedEvent += EntityChanged;
             nodes.AddRange(computerEntities.Select(computer => new ComputerNode(dbProvider.HierarchyProvider, nodeInfoProvider, 
                 computer["Name"].Value.ToString(), 

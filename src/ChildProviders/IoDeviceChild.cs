@@ -46,7 +46,8 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                             .GetAllEntities(projectsInProject, out ioDevices)
                             .Check();
 
-            // Every GetChildren call adds another subscription to the event.
+            // Removed before it is added, so repeated calls keep one subscription to the event.
+            rootNodeStore.ScadaSystem.EntityChangedEvent -= EntityChanged;
             rootNodeStore.ScadaSystem.EntityChangedEvent += EntityChanged;
 
             // Field keys are the stored column names, some of them shortened ("PersFreq",
@@ -55,7 +56,7 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
             retVal.AddRange(ioDevices.Where(ioDevice => childSelector(ioDevice))
                                 .Select(ioDevice => new IoDeviceNode(dbProvider.HierarchyProvider, nodeInfoProvider,
                     ioDevice["Name"].Value.ToString(), parentNode, IODeviceEntity.EntityTypeName,
-                        new IODeviceEntity(ioDevice["ProjectName"].ToString())
+                        new IODeviceEntity(ioDevice["ProjectName"].Value.ToString())
                         {
                             Address = ioDevice["Addr"].Value.ToString(),
                             BackgroundPoll = ioDevice["BgPoll"].Value.ToString(),
@@ -75,7 +76,7 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                             LogWrite = ioDevice["LogWrite"].Value.ToString(),
                             Memory = ioDevice["Memory"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
                             MinUpdate = ioDevice["MinUpdate"].Value.ToString(),
-                            Mode = ioDevice["Mode"].ToString().GetDefaultIfEmptyOrNull("Primary"),
+                            Mode = ioDevice["Mode"].Value.ToString().GetDefaultIfEmptyOrNull("Primary"),
                             Name = ioDevice["Name"].Value.ToString(),
                             Number = ioDevice["Number"].Value.ToString(),
                             OnBrowse = ioDevice["OnBrowse"].Value.ToString(),

@@ -51,8 +51,8 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
             scadaSystem.GetRepository("netaddr")
                 .GetAllEntities(distinctProjectNames, out networkAddressList)
                 .Check();
-            // Each call adds another handler, so after repeated calls one change runs
-            // EntityChanged once per call.
+            // Removed before it is added, so repeated calls keep one subscription to the event.
+            scadaSystem.EntityChangedEvent -= EntityChanged;
             scadaSystem.EntityChangedEvent += EntityChanged;
             // Only addresses accepted by dbProvider.Where become returned nodes.
             nodesList.AddRange(networkAddressList.Where(networkAddress => childSelector((IEntity) networkAddress))

@@ -230,7 +230,7 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                             from ioDevice in ioDevices
                             where ServerNodeChildSelector.Invoke(ioDevice, serverNode)
                             select new IoDeviceNode(dbProvider.HierarchyProvider, nodeInfoProvider, ioDevice["Name"].Value.ToString(), projectNode, IODeviceEntity.EntityTypeName,
-                                new IODeviceEntity(ioDevice["ProjectName"].ToString())
+                                new IODeviceEntity(ioDevice["ProjectName"].Value.ToString())
                                 {
                                     Address = ioDevice["Addr"].Value.ToString(),
                                     BackgroundPoll = ioDevice["BgPoll"].Value.ToString(),
@@ -250,7 +250,7 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                                     LogWrite = ioDevice["LogWrite"].Value.ToString(),
                                     Memory = ioDevice["Memory"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
                                     MinUpdate = ioDevice["MinUpdate"].Value.ToString(),
-                                    Mode = ioDevice["Mode"].ToString().GetDefaultIfEmptyOrNull("Primary"),
+                                    Mode = ioDevice["Mode"].Value.ToString().GetDefaultIfEmptyOrNull("Primary"),
                                     Name = ioDevice["Name"].Value.ToString(),
                                     Number = ioDevice["Number"].Value.ToString(),
                                     OnBrowse = ioDevice["OnBrowse"].Value.ToString(),
@@ -436,7 +436,7 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                         from ioDevice in ioDevices
                         where ServerNodeChildSelector.Invoke(ioDevice, serverNode)
                         select new IoDeviceNode(dbProvider.HierarchyProvider, nodeInfoProvider, ioDevice["Name"].Value.ToString(), projectNode, IODeviceEntity.EntityTypeName,
-                            new IODeviceEntity(ioDevice["ProjectName"].ToString())
+                            new IODeviceEntity(ioDevice["ProjectName"].Value.ToString())
                             {
                                 Address = ioDevice["Addr"].Value.ToString(),
                                 BackgroundPoll = ioDevice["BgPoll"].Value.ToString(),
@@ -456,7 +456,7 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                                 LogWrite = ioDevice["LogWrite"].Value.ToString(),
                                 Memory = ioDevice["Memory"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
                                 MinUpdate = ioDevice["MinUpdate"].Value.ToString(),
-                                Mode = ioDevice["Mode"].ToString().GetDefaultIfEmptyOrNull("Primary"),
+                                Mode = ioDevice["Mode"].Value.ToString().GetDefaultIfEmptyOrNull("Primary"),
                                 Name = ioDevice["Name"].Value.ToString(),
                                 Number = ioDevice["Number"].Value.ToString(),
                                 OnBrowse = ioDevice["OnBrowse"].Value.ToString(),
@@ -582,7 +582,9 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
             SetChildNodesDirty(nodes, false);
 
             // The handler is attached only after the tree is built and marked clean, so a change
-            // reported during this pass does not reach a tree that is still being filled in.
+            // reported during this pass does not reach a tree that is still being filled in. It is
+            // removed first, so repeated calls keep one subscription.
+            scadaSystem.EntityChangedEvent -= EntityChanged;
             scadaSystem.EntityChangedEvent += EntityChanged;
 
             return nodes;

@@ -35,8 +35,8 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
             IReadOnlyCollection<IEntity> projectEntityCollection;
             scadaSys.GetProjects(out projectEntityDefn, out projectEntityCollection)
                 .Check();
-            // Each call adds another handler, so repeated calls make one change mark nodes stale
-            // several times.
+            // Removed before it is added, so repeated calls keep one subscription to the event.
+            scadaSys.EntityChangedEvent -= EntityChanged;
             scadaSys.EntityChangedEvent += EntityChanged;
             var projectNodes = new List<ProjectNode>();
             //Do not show any project whose directory doesn't exist

@@ -43,9 +43,8 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                 .GetAllEntities(projectList, out entity)
                 .Check();
 
-            // This subscribes on every call and never unsubscribes, so calling GetChildren
-            // repeatedly adds the handler again and each change then runs EntityChanged once per
-            // subscription.
+            // Removed before it is added, so repeated calls keep one subscription to the event.
+            system.EntityChangedEvent -= EntityChanged;
             system.EntityChangedEvent += EntityChanged;
 
             // Only records accepted by the provider's Where filter become nodes. The node and the

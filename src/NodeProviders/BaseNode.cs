@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
+using System.Linq;
 
 using JaldeMex.CitectIDE.Asb.Web.CommonV1;
 using JaldeMex.ConfigBrowseProvider.Interfaces;
@@ -51,7 +52,7 @@ namespace JaldeMex.ConfigBrowseProvider.NodeProviders
 			Name = nodeName;
 
 			// Children starts empty so GetNodes and callers never see null before the first load.
-			Children = new Node[] { };
+			Children = new List<Node>();
 		}
 
 		/// <summary>
@@ -78,7 +79,7 @@ namespace JaldeMex.ConfigBrowseProvider.NodeProviders
 			FileWatcherFactory = fileWatcherFactory;
 			IniFile = iniFile;
 
-			Children = new Node[] { };
+			Children = new List<Node>();
 		}
 
 		/// <summary>
@@ -117,7 +118,7 @@ namespace JaldeMex.ConfigBrowseProvider.NodeProviders
 			EntityType = entityType;
 			Entity = entity;
 
-			Children = new Node[] { };
+			Children = new List<Node>();
 		}
 
 		/// <summary>
@@ -253,12 +254,15 @@ namespace JaldeMex.ConfigBrowseProvider.NodeProviders
 					unsortedNodes.AddRange( childProvider.GetChildren( nodeInfoProvider, this ) );
 				}
 
-				// KeepChildren appends to the existing list, so repeated loads can add the same
-				// nodes again; otherwise the list is replaced.
+				// KeepChildren keeps the existing list, where a reloaded node replaces the earlier one
+				// with its id and new nodes are appended; otherwise the list is replaced.
 				if ( KeepChildren )
 				{
 					foreach ( Node node in unsortedNodes )
+					{
+						Children.Remove( Children.FirstOrDefault( child => child.Id == node.Id ) );
 						Children.Add( node );
+					}
 				}
 				else
 				{
@@ -281,8 +285,9 @@ namespace JaldeMex.ConfigBrowseProvider.NodeProviders
 		public object Clone()
 		{
 			// Shallow copy: watchers, Children and the hierarchy are shared with the original;
-			// only a cloneable Entity is copied.
+			// only a cloneable Entity is copied. The original alone disposes the watchers.
 			Node clone= (Node)MemberwiseClone();
+			GC.SuppressFinalize( clone );
 
 			// reinitialize the result
 			var entityAsClonable = clone.Entity as ICloneable;

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using JaldeMex.ConfigBrowseProvider.Entities;
 using JaldeMex.SCADASystem;
 using Xunit;
@@ -82,6 +84,24 @@ namespace JaldeMex.ConfigBrowseProvider.Tests
         }
 
         [Fact]
+        public void DevicesCarryTheirProjectAndTheirModeWithPrimaryForAnEmptyOne()
+        {
+            foreach (var path in new[] { "TopologyCluster/Cluster1/IO1", "TopologyMachine/Addr1/IO1", "TopologyOnePassProjectBased/Cluster1/IO1", "TopologyOnePassProjectBased/PC1/Addr1/IO1" })
+            {
+                var names = path.Split('/');
+                var node = sample.TopNode(names[0], "Plant");
+                foreach (var name in names.Skip(1).Concat(new[] { "Dev1" }))
+                {
+                    node = sample.Browse.GetNode(node.Id, false, false).Children.Single(n => n.Name == name);
+                }
+
+                var device = (IODeviceEntity)sample.Browse.GetNodeDetail(node.Id, false);
+                Assert.Equal("Plant", device.ProjectName);
+                Assert.Equal("Primary", device.Mode);
+            }
+        }
+
+        [Fact]
         public void NodeDetailIsACloneOfTheEntity()
         {
             var cluster = sample.Browse.GetNode(sample.TopNode("TopologyCluster", "Plant").Id, false, false).Children.Single(n => n.Name == "Cluster1");
@@ -95,12 +115,24 @@ namespace JaldeMex.ConfigBrowseProvider.Tests
             Assert.Null(sample.Browse.GetNode(ulong.MaxValue, false, false));
         }
 
+        /// <summary>
+        /// How many handlers the system's change event holds.
+        /// </summary>
+        private int ChangeHandlers()
+        {
+            var store = (Interfaces.INodeStore)typeof(ConfigProviderFactory).GetField("nodeStore", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sample.Factory);
+            var handlers = (Delegate)store.ScadaSystem.GetType().GetField("EntityChangedEvent", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(store.ScadaSystem);
+            return handlers.GetInvocationList().Length;
+        }
+
         [Fact]
         public void ATableChangeMarksTheTreesDirtyAndKeepsTheNodeIds()
         {
             var before = sample.TopNode("TopologyCluster", "Spare").Id;
-            Assert.DoesNotContain("NewCluster", sample.Tree(before));
+            var treeBefore = sample.Tree(before);
+            Assert.DoesNotContain("NewCluster", treeBefore);
             Assert.DoesNotContain("NewCluster", sample.Tree(sample.TopNode("TopologyOnePassProjectBased", "Spare").Id));
+            var handlers = ChangeHandlers();
 
             var update = new BulkUpdate
             {
@@ -110,10 +142,13 @@ namespace JaldeMex.ConfigBrowseProvider.Tests
             };
             sample.Execute("Topology.AddNewComputer", update);
 
-            var after = sample.TopNode("TopologyCluster", "Spare").Id;
-            Assert.Equal(before, after);
-            Assert.Contains("NewCluster\n", sample.Tree(after));
+            // The project node the host already holds is rebuilt in place: the reloaded children
+            // replace the earlier ones, and the rebuild adds no change handlers.
+            Assert.Equal(treeBefore, sample.Tree(before).Replace("NewCluster\n", string.Empty));
+            Assert.Equal(before, sample.TopNode("TopologyCluster", "Spare").Id);
+            Assert.Contains("NewCluster\n", sample.Tree(before));
             Assert.Contains("NewCluster\n", sample.Tree(sample.TopNode("TopologyOnePassProjectBased", "Spare").Id));
+            Assert.Equal(handlers, ChangeHandlers());
         }
     }
 }
