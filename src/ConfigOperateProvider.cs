@@ -83,7 +83,8 @@ namespace JaldeMex.ConfigBrowseProvider
         }
 		public bool CheckAccess(ClaimsPrincipal principal, string action, string resource)
 		{
-			return true;
+			// Only a signed-in user may run the actions.
+			return principal != null && principal.Identity != null && principal.Identity.IsAuthenticated;
 		}
 
         public bool CheckAccessWithoutLogging(ClaimsPrincipal principal, string action, string resource)
