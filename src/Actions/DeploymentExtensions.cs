@@ -231,7 +231,7 @@ namespace JaldeMex.ConfigBrowseProvider.Actions
                 // allow for that.
                 result.ProjectCollection.Projects = node.Children.Any() ? new ObservableCollection<ProjectSummaryDetailsModel>() : null;
 
-                foreach (var childNode in node.Children)
+                foreach (var childNode in node.Children.Where(x => x.Entity is ProjectEntity))
                 {
                     if (result.ProjectCollection.Projects != null)
                         result.ProjectCollection.Projects.Add(CreateProjectDetails(childNode));

@@ -132,6 +132,7 @@ namespace JaldeMex.ConfigBrowseProvider.Actions
     {
         private const string DescriptionParameter = "Description";
         private const string VersionParameter = "Version";
+        private const string DefaultVersion = "1.0";
 
         public ActionDefinition Definition
         {
@@ -144,7 +145,7 @@ namespace JaldeMex.ConfigBrowseProvider.Actions
                     {
                         new ActionParameterDefinition {Name = "ActiveProject"},
                         new ActionParameterDefinition {Name = DescriptionParameter, DefaultValue = ""},
-                        new ActionParameterDefinition {Name = VersionParameter, DefaultValue = "1.0"}
+                        new ActionParameterDefinition {Name = VersionParameter, DefaultValue = DefaultVersion}
                     }
                 };
             }
@@ -163,7 +164,7 @@ namespace JaldeMex.ConfigBrowseProvider.Actions
                 var tuples = Definition.Parameters.Zip(parameters, (defParam, param) => Tuple.Create(defParam.Name, param)).ToArray();
                 projectname = (string)(tuples.Where(p => p.Item1 == "ActiveProject").Select(p => p.Item2).FirstOrDefault() ?? projectname);
                 description = (string)(tuples.Where(p => p.Item1 == DescriptionParameter).Select(p => p.Item2).FirstOrDefault() ?? description);
-                // A null value keeps the previous empty string, not the declared default of "1.0".
+                // A null value keeps the previous empty string; it takes the declared default below.
                 version = (string)(tuples.Where(p => p.Item1 == VersionParameter).Select(p => p.Item2).FirstOrDefault() ?? version);
             }
 
@@ -196,8 +197,9 @@ namespace JaldeMex.ConfigBrowseProvider.Actions
                             currentProjectDetail.CreatedIn = GetCtVersionLabel();
                         }
 
-                        // new Version throws on an empty or malformed string, such as "1"; a
-                        // version needs at least major.minor, for example "1.0".
+                        // A version needs at least major.minor: an empty one takes the declared
+                        // default, and a single number such as "2" is read as "2.0".
+                        if (!version.Contains(".")) version = string.IsNullOrEmpty(version) ? DefaultVersion : version + ".0";
                         vjcPackagePath = CreateVjcPackage(tempFolder, projectEntity.Path, projectname, projectDetails.WriteJson(), new Version(version), Path.GetTempPath());
                         // Success depends on the package file actually existing, not on Generate
                         // returning a path.
@@ -223,22 +225,26 @@ namespace JaldeMex.ConfigBrowseProvider.Actions
             // already exists, so the file is deleted first.
             var file = Path.GetTempFileName();
 
-            File.Delete(file);
-            // Directory contents go in without the base folder name and without compression.
-            System.IO.Compression.ZipFile.CreateFromDirectory(tempFolder,
-                                                              file,
-                                                              System.IO.Compression.CompressionLevel.NoCompression,
-                                                              false);
+            try
+            {
+                File.Delete(file);
+                // Directory contents go in without the base folder name and without compression.
+                System.IO.Compression.ZipFile.CreateFromDirectory(tempFolder,
+                                                                  file,
+                                                                  System.IO.Compression.CompressionLevel.NoCompression,
+                                                                  false);
 
-            packageBuilder.AddFile(file, "application/zip", "CITECT.PROJECT.8.0");
+                packageBuilder.AddFile(file, "application/zip", "CITECT.PROJECT.8.0");
 
-            var result = packageBuilder.Generate(packageTargetDirectory);
-
-            // The intermediate zip and the staging folder are removed only after Generate has
-            // finished; an exception before this leaves both behind.
-            File.Delete(file);
-            Directory.Delete(tempFolder, true);
-            return result;
+                return packageBuilder.Generate(packageTargetDirectory);
+            }
+            finally
+            {
+                // The intermediate zip and the staging folder are removed once Generate has
+                // finished or failed, so nothing is left for a later package.
+                File.Delete(file);
+                Directory.Delete(tempFolder, true);
+            }
         }
 
         /// <summary>
@@ -255,6 +261,10 @@ namespace JaldeMex.ConfigBrowseProvider.Actions
             {
                 // Load and signed XML
                 var ctVersionInfo = GetCtVersionInfoFromSignedXmlFile(ctVersionInfoFileName);
+                if (ctVersionInfo == null)
+                {
+                    return string.Empty;
+                }
 
                 // Get product name
                 string product = GetProduct(ctVersionInfo);
@@ -277,8 +287,7 @@ namespace JaldeMex.ConfigBrowseProvider.Actions
         }
 
         /// <summary>
-        /// Returns null when the file cannot be loaded. The caller does not check for that, so
-        /// GetProduct would throw.
+        /// Returns null when the file cannot be loaded.
         /// </summary>
         private static XElement GetCtVersionInfoFromSignedXmlFile(string fileName)
         {

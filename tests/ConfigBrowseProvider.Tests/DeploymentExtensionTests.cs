@@ -63,7 +63,8 @@ namespace JaldeMex.ConfigBrowseProvider.Tests
 
             var details = project.CreateProjectDetails();
             Assert.Equal("2.1", details.Version);
-            Assert.Equal(new[] { "Shared", null }, details.ProjectCollection.Projects.Select(p => p == null ? null : p.Name));
+            Assert.Equal(new[] { "Shared" }, details.ProjectCollection.Projects.Select(p => p.Name));
+            Assert.Equal(new[] { "Plant", "Shared" }, project.CreateMainProjectDetails().EnforceUniqueness().Projects.Select(p => p.Name));
             Assert.Null(new Node { Entity = new ClusterEntity("Plant") }.CreateProjectDetails());
         }
     }

@@ -93,6 +93,10 @@ namespace JaldeMex.ConfigBrowseProvider.Tests
                 }
             }
 
+            // No version packages as the declared default, and a single number as that number.0.
+            Assert.EndsWith("Plant_1.0.vjc", (string)sample.Execute("Project.AsbDeploymentPreparation", "Plant", string.Empty, null).Result);
+            Assert.EndsWith("Plant_2.0.vjc", (string)sample.Execute("Project.AsbDeploymentPreparation", "Plant", string.Empty, "2").Result);
+
             var unknown = sample.Execute("Project.AsbDeploymentPreparation", "Unknown", string.Empty, "1.0");
             Assert.False(unknown.Success);
             Assert.Equal(string.Empty, unknown.Result);
