@@ -147,7 +147,7 @@ namespace JaldeMex.ConfigBrowseProvider.Actions
                 }
 
                 var processesByName = Process.GetProcessesByName(processName);
-                return processesByName.FirstOrDefault(p =>
+                var runningInstance = processesByName.FirstOrDefault(p =>
                 {
                     var workingDir = ProcessExtensions.GetWorkingDirectory(p);
                     // Only a process running from the same working directory counts, compared as
@@ -155,6 +155,14 @@ namespace JaldeMex.ConfigBrowseProvider.Actions
                     // match.
                     return !string.IsNullOrEmpty(workingDir) && string.Compare(Path.GetFullPath(workingDir), Path.GetFullPath(WorkingDirectory), StringComparison.OrdinalIgnoreCase) == 0;
                 });
+
+                // Only the instance returned is kept; the other process objects are released.
+                foreach (var other in processesByName.Where(p => p != runningInstance))
+                {
+                    other.Dispose();
+                }
+
+                return runningInstance;
             }
         }
 
@@ -172,15 +180,15 @@ namespace JaldeMex.ConfigBrowseProvider.Actions
             var process = RunningInstance;
             if (process == null)
             {
-                // The base result is passed through, but this override returns true even when the
-                // launch failed.
-                base.Execute(nodeStore, parameters, out result);
+                // The base result and success are passed through.
+                return base.Execute(nodeStore, parameters, out result);
             }
             else
             {
                 // Brings the running instance to the front; the new parameters are not passed to
                 // it.
                 ProcessExtensions.SetWindowFocus(process);
+                process.Dispose();
                 result = true;
             }
 

@@ -51,10 +51,10 @@ namespace JaldeMex.ConfigBrowseProvider.Tests
         }
 
         [Fact]
-        public void UniqueLauncherSucceedsWithTheMessageWhenTheToolIsMissing()
+        public void UniqueLauncherFailsWithTheMessageWhenTheToolIsMissing()
         {
             var status = sample.Execute("Config.Configurator");
-            Assert.True(status.Success);
+            Assert.False(status.Success);
             Assert.IsType<string>(status.Result);
         }
 
