@@ -193,12 +193,12 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                                 Name = server["Name"].Value.ToString(),
                                 Cluster = server["Cluster"].Value.ToString(),
                                 Comment = server["Comment"].Value.ToString(),
-                                LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull("2076"),
+                                LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.AlarmServer.LegacyPort),
                                 NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
-                                ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull("Primary"),
-                                ServerPort = server["PubPort"].Value.ToString().GetDefaultIfEmptyOrNull("2080"),
-                                DbPort = server["DbPort"].Value.ToString().GetDefaultIfEmptyOrNull("5482"),
-                                ExtendedMemory = server["ExtMem"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE")
+                                ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.AlarmServer.ServerMode),
+                                ServerPort = server["PubPort"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.AlarmServer.ServerPort),
+                                DbPort = server["DbPort"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.AlarmServer.DbPort),
+                                ExtendedMemory = server["ExtMem"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.AlarmServer.ExtendedMemory)
                             }
                         , server)
                     );
@@ -214,8 +214,8 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                                 Name = server["Name"].Value.ToString(),
                                 Cluster = server["Cluster"].Value.ToString(),
                                 Comment = server["Comment"].Value.ToString(),
-                                ServerPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull("2082"),
-                                LegacyPort = server["PeerPort"].Value.ToString().GetDefaultIfEmptyOrNull("2078"),
+                                ServerPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.IOServer.ServerPort),
+                                LegacyPort = server["PeerPort"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.IOServer.LegacyPort),
                                 NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null
                             }
                         , null)
@@ -248,9 +248,9 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                                     LiveUpdate = ioDevice["LiveUpdate"].Value.ToString(),
                                     LogRead = ioDevice["LogRead"].Value.ToString(),
                                     LogWrite = ioDevice["LogWrite"].Value.ToString(),
-                                    Memory = ioDevice["Memory"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
+                                    Memory = ioDevice["Memory"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.IODevice.Memory),
                                     MinUpdate = ioDevice["MinUpdate"].Value.ToString(),
-                                    Mode = ioDevice["Mode"].Value.ToString().GetDefaultIfEmptyOrNull("Primary"),
+                                    Mode = ioDevice["Mode"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.IODevice.Mode),
                                     Name = ioDevice["Name"].Value.ToString(),
                                     Number = ioDevice["Number"].Value.ToString(),
                                     OnBrowse = ioDevice["OnBrowse"].Value.ToString(),
@@ -295,10 +295,10 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                                 Name = server["Name"].Value.ToString(),
                                 Cluster = server["Cluster"].Value.ToString(),
                                 Comment = server["Comment"].Value.ToString(),
-                                LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull("2075"),
+                                LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.ReportServer.LegacyPort),
                                 NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
-                                ServerPort = server["PfPort"].Value.ToString().GetDefaultIfEmptyOrNull("2084"),
-                                ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull("Primary"),
+                                ServerPort = server["PfPort"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.ReportServer.ServerPort),
+                                ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.ReportServer.ServerMode),
                             }
                         , server)
                     );
@@ -314,10 +314,10 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                                 Name = server["Name"].Value.ToString(),
                                 Cluster = server["Cluster"].Value.ToString(),
                                 Comment = server["Comment"].Value.ToString(),
-                                LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull("2077"),
+                                LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.TrendServer.LegacyPort),
                                 NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
-                                ServerPort = server["PfPort"].Value.ToString().GetDefaultIfEmptyOrNull("2085"),
-                                ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull("Primary"),
+                                ServerPort = server["PfPort"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.TrendServer.ServerPort),
+                                ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.TrendServer.ServerMode),
                             }
                         , server)
                     );
@@ -333,7 +333,7 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                                 Name = server["Name"].Value.ToString(),
                                 Comment = server["Comment"].Value.ToString(),
                                 NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
-                                ServerPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull("2086"),
+                                ServerPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.EwsServer.ServerPort),
                                 Certificate = server["Cert"].Value.ToString(),
                                 CtApiAddress = server["CtApiAddr"].Value.ToString(),
                             }
@@ -351,13 +351,13 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                                 Name = server["Name"].Value.ToString(),
                                 Comment = server["Comment"].Value.ToString(),
                                 NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
-                                CtrlMode = server["CtrlMode"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
-                                Field = server["Field"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
-                                Hierarchy = server["Hierarchy"].Value.ToString().GetDefaultIfEmptyOrNull("Flat"),
-                                Override = server["Override"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
-                                OverrideMode = server["OvrdMode"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
-                                Status = server["Status"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
-                                Valid = server["Valid"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
+                                CtrlMode = server["CtrlMode"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.CtrlMode),
+                                Field = server["Field"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.Field),
+                                Hierarchy = server["Hierarchy"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.Hierarchy),
+                                Override = server["Override"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.Override),
+                                OverrideMode = server["OvrdMode"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.OverrideMode),
+                                Status = server["Status"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.Status),
+                                Valid = server["Valid"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.Valid),
                             }
                         , server)
                     );
@@ -401,12 +401,12 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                             Name = server["Name"].Value.ToString(),
                             Cluster = server["Cluster"].Value.ToString(),
                             Comment = server["Comment"].Value.ToString(),
-                            LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull("2076"),
+                            LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.AlarmServer.LegacyPort),
                             NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
-                            ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull("Primary"),
-                            ServerPort = server["PubPort"].Value.ToString().GetDefaultIfEmptyOrNull("2080"),
-                            DbPort = server["DbPort"].Value.ToString().GetDefaultIfEmptyOrNull("5482"),
-                            ExtendedMemory = server["ExtMem"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
+                            ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.AlarmServer.ServerMode),
+                            ServerPort = server["PubPort"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.AlarmServer.ServerPort),
+                            DbPort = server["DbPort"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.AlarmServer.DbPort),
+                            ExtendedMemory = server["ExtMem"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.AlarmServer.ExtendedMemory),
                         }
                         , server)
                 );
@@ -422,8 +422,8 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                             Name = server["Name"].Value.ToString(),
                             Cluster = server["Cluster"].Value.ToString(),
                             Comment = server["Comment"].Value.ToString(),
-                            ServerPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull("2082"),
-                            LegacyPort = server["PeerPort"].Value.ToString().GetDefaultIfEmptyOrNull("2078"),
+                            ServerPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.IOServer.ServerPort),
+                            LegacyPort = server["PeerPort"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.IOServer.LegacyPort),
                             NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null
                         }
                         , null)
@@ -454,9 +454,9 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                                 LiveUpdate = ioDevice["LiveUpdate"].Value.ToString(),
                                 LogRead = ioDevice["LogRead"].Value.ToString(),
                                 LogWrite = ioDevice["LogWrite"].Value.ToString(),
-                                Memory = ioDevice["Memory"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
+                                Memory = ioDevice["Memory"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.IODevice.Memory),
                                 MinUpdate = ioDevice["MinUpdate"].Value.ToString(),
-                                Mode = ioDevice["Mode"].Value.ToString().GetDefaultIfEmptyOrNull("Primary"),
+                                Mode = ioDevice["Mode"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.IODevice.Mode),
                                 Name = ioDevice["Name"].Value.ToString(),
                                 Number = ioDevice["Number"].Value.ToString(),
                                 OnBrowse = ioDevice["OnBrowse"].Value.ToString(),
@@ -500,10 +500,10 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                             Name = server["Name"].Value.ToString(),
                             Cluster = server["Cluster"].Value.ToString(),
                             Comment = server["Comment"].Value.ToString(),
-                            LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull("2075"),
+                            LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.ReportServer.LegacyPort),
                             NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
-                            ServerPort = server["PfPort"].Value.ToString().GetDefaultIfEmptyOrNull("2084"),
-                            ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull("Primary"),
+                            ServerPort = server["PfPort"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.ReportServer.ServerPort),
+                            ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.ReportServer.ServerMode),
                         }
                         , server)
                 );
@@ -519,10 +519,10 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                             Name = server["Name"].Value.ToString(),
                             Cluster = server["Cluster"].Value.ToString(),
                             Comment = server["Comment"].Value.ToString(),
-                            LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull("2077"),
+                            LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.TrendServer.LegacyPort),
                             NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
-                            ServerPort = server["PfPort"].Value.ToString().GetDefaultIfEmptyOrNull("2085"),
-                            ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull("Primary"),
+                            ServerPort = server["PfPort"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.TrendServer.ServerPort),
+                            ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.TrendServer.ServerMode),
                         }
                         , server)
                 );
@@ -538,7 +538,7 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                             Name = server["Name"].Value.ToString(),
                             Comment = server["Comment"].Value.ToString(),
                             NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
-                            ServerPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull("2086"),
+                            ServerPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.EwsServer.ServerPort),
                             Certificate = server["Cert"].Value.ToString(),
                             CtApiAddress = server["CtApiAddr"].Value.ToString(),
                         }
@@ -556,13 +556,13 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                             Name = server["Name"].Value.ToString(),
                             Comment = server["Comment"].Value.ToString(),
                             NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
-                            CtrlMode = server["CtrlMode"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
-                            Field = server["Field"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
-                            Hierarchy = server["Hierarchy"].Value.ToString().GetDefaultIfEmptyOrNull("Flat"),
-                            Override = server["Override"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
-                            OverrideMode = server["OvrdMode"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
-                            Status = server["Status"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
-                            Valid = server["Valid"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
+                            CtrlMode = server["CtrlMode"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.CtrlMode),
+                            Field = server["Field"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.Field),
+                            Hierarchy = server["Hierarchy"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.Hierarchy),
+                            Override = server["Override"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.Override),
+                            OverrideMode = server["OvrdMode"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.OverrideMode),
+                            Status = server["Status"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.Status),
+                            Valid = server["Valid"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.Valid),
                         }
                         , server)
                 );

@@ -57,12 +57,12 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                                   Name = ((server["Name"].Value)).ToString(),
                                   Cluster = ((server["Cluster"].Value)).ToString(),
                                   Comment = ((server["Comment"].Value)).ToString(), 
-                                  LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull("2076"), 
+                                  LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.AlarmServer.LegacyPort), 
                                   NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
-                                  ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull("Primary"),
-                                  ServerPort = server["PubPort"].Value.ToString().GetDefaultIfEmptyOrNull("2080"),
-                                  DbPort = server["DbPort"].Value.ToString().GetDefaultIfEmptyOrNull("5482"),
-                                  ExtendedMemory = server["ExtMem"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE")
+                                  ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.AlarmServer.ServerMode),
+                                  ServerPort = server["PubPort"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.AlarmServer.ServerPort),
+                                  DbPort = server["DbPort"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.AlarmServer.DbPort),
+                                  ExtendedMemory = server["ExtMem"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.AlarmServer.ExtendedMemory)
                               }, server));
             // The I/O server repository names its ports differently: Port is the server port and
             // PeerPort the legacy port, the reverse of the alarm server's Port and PubPort.
@@ -79,8 +79,8 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                                   Name = ((server["Name"].Value)).ToString(),
                                   Cluster = ((server["Cluster"].Value)).ToString(),
                                   Comment = ((server["Comment"].Value)).ToString(),
-                                  ServerPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull("2082"),
-                                  LegacyPort = server["PeerPort"].Value.ToString().GetDefaultIfEmptyOrNull("2078"),
+                                  ServerPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.IOServer.ServerPort),
+                                  LegacyPort = server["PeerPort"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.IOServer.LegacyPort),
                                   NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
                               }, null));
 
@@ -97,10 +97,10 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                                   Name = ((server["Name"].Value)).ToString(),
                                   Cluster = ((server["Cluster"].Value)).ToString(),
                                   Comment = ((server["Comment"].Value)).ToString(),
-                                  LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull("2075"),
+                                  LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.ReportServer.LegacyPort),
                                   NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
-                                  ServerPort = server["PfPort"].Value.ToString().GetDefaultIfEmptyOrNull("2084"),
-                                  ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull("Primary"),
+                                  ServerPort = server["PfPort"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.ReportServer.ServerPort),
+                                  ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.ReportServer.ServerMode),
                               }, server));
 
             const string serverTrendRepository = "trnsrv";
@@ -114,10 +114,10 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                                    Name = ((server["Name"].Value)).ToString(),
                                    Cluster = ((server["Cluster"].Value)).ToString(),
                                    Comment = ((server["Comment"].Value)).ToString(),
-                                   LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull("2077"),
+                                   LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.TrendServer.LegacyPort),
                                    NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
-                                   ServerPort = server["PfPort"].Value.ToString().GetDefaultIfEmptyOrNull("2085"),
-                                   ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull("Primary")
+                                   ServerPort = server["PfPort"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.TrendServer.ServerPort),
+                                   ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.TrendServer.ServerMode)
                                }, server));
 
             // Web-service servers have no Cluster, and their certificate and CtApi address are
@@ -133,7 +133,7 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                                   Name = ((server["Name"].Value)).ToString(),
                                   Comment = ((server["Comment"].Value)).ToString(),
                                   NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
-                                  ServerPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull("2086"),
+                                  ServerPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.EwsServer.ServerPort),
                                   Certificate = ((server["Cert"].Value)).ToString(),
                                   CtApiAddress = ((server["CtApiAddr"].Value)).ToString()
                               }, server));
@@ -151,13 +151,13 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                                   Name = ((server["Name"].Value)).ToString(),
                                   Comment = ((server["Comment"].Value)).ToString(),
                                   NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
-                                  CtrlMode = server["CtrlMode"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
-                                  Field = server["Field"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
-                                  Hierarchy = server["Hierarchy"].Value.ToString().GetDefaultIfEmptyOrNull("Flat"),
-                                  Override = server["Override"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
-                                  OverrideMode = server["OvrdMode"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
-                                  Status = server["Status"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
-                                  Valid = server["Valid"].Value.ToString().GetDefaultIfEmptyOrNull("FALSE"),
+                                  CtrlMode = server["CtrlMode"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.CtrlMode),
+                                  Field = server["Field"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.Field),
+                                  Hierarchy = server["Hierarchy"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.Hierarchy),
+                                  Override = server["Override"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.Override),
+                                  OverrideMode = server["OvrdMode"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.OverrideMode),
+                                  Status = server["Status"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.Status),
+                                  Valid = server["Valid"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.Valid),
                               }, server));
             // The order is fixed: alarm, I/O, report, trend, web-service, then OPC, each type in
             // the order its repository returned the records.
