@@ -71,7 +71,7 @@ namespace JaldeMex.ConfigBrowseProvider
                 // The form file is read with the UI culture's ANSI code page rather than the
                 // system-locale encoding above; if that code page is unknown or unsupported,
                 // Encoding.Default is kept.
-                defaultEncodingWithoutLocale = Encoding.GetEncoding(System.Threading.Thread.CurrentThread.CurrentUICulture.TextInfo.ANSICodePage);
+                defaultEncodingWithoutLocale = Encoding.GetEncoding(Thread.CurrentThread.CurrentUICulture.TextInfo.ANSICodePage);
             }
             catch (ArgumentException)
             {

@@ -133,7 +133,7 @@ namespace JaldeMex.ConfigBrowseProvider.Actions
             {
                 // A deserialization failure yields null instead of an exception, the same
                 // convention ParseXml follows.
-                return (T)JsonConvert.DeserializeObject<T>(jsonData);
+                return JsonConvert.DeserializeObject<T>(jsonData);
             }
             catch
             {

@@ -48,7 +48,7 @@ namespace JaldeMex.ConfigBrowseProvider.Actions
 
             // Here result holds the error object itself, and the return value carries success, the
             // reverse of AddNewComputerAction.
-            return ((JaldeMex.SCADASystem.IError)result).ErrorCode == ErrorCode.None;
+            return ((IError)result).ErrorCode == ErrorCode.None;
         }
     }
 }

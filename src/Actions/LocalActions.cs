@@ -291,8 +291,7 @@ namespace JaldeMex.ConfigBrowseProvider.Actions
         /// </summary>
         private static XElement GetCtVersionInfoFromSignedXmlFile(string fileName)
         {
-            System.Xml.XmlDocument myXmlDoc;
-            myXmlDoc = new System.Xml.XmlDocument();
+            System.Xml.XmlDocument myXmlDoc = new System.Xml.XmlDocument();
             // Clearing the resolver stops external entities and DTDs from being fetched while the
             // file loads.
             myXmlDoc.XmlResolver = null;

@@ -32,8 +32,7 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
         protected IEnumerable<ProjectsNode> GetRootProjectsNodes()
         {
             // Hierarchies whose root is not a ProjectsNode are skipped.
-            var viewNodes = nodeStore.Hierarchies.Select(h => h.Hierarchy.RootNode).OfType<ProjectsNode>();
-            return viewNodes;
+            return nodeStore.Hierarchies.Select(h => h.Hierarchy.RootNode).OfType<ProjectsNode>();
         }
     }
 }

@@ -55,7 +55,7 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
             scadaSystem.EntityChangedEvent -= EntityChanged;
             scadaSystem.EntityChangedEvent += EntityChanged;
             // Only addresses accepted by dbProvider.Where become returned nodes.
-            nodesList.AddRange(networkAddressList.Where(networkAddress => childSelector((IEntity) networkAddress))
+            nodesList.AddRange(networkAddressList.Where(networkAddress => childSelector(networkAddress))
                 .Select(networkAddress =>
                     new NetworkAddressNode(dbProvider.HierarchyProvider, nodeInfoProvider,
                         networkAddress["Name"].Value.ToString(),

@@ -38,9 +38,9 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
             // case.
             List<string> projectList = prjTree.First(x => x.ProjectName.Equals(parentNode.Name, StringComparison.OrdinalIgnoreCase)).DepthFirstTraversal().Select(x => x.ProjectName).ToList();
             const string serverAlarmRepository = "almsrv";
-            IReadOnlyCollection<IEntity> entity;
+            IReadOnlyCollection<IEntity> servers;
             system.GetRepository(serverAlarmRepository)
-                .GetAllEntities(projectList, out entity)
+                .GetAllEntities(projectList, out servers)
                 .Check();
 
             // Removed before it is added, so repeated calls keep one subscription to the event.
@@ -50,13 +50,13 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
             // Only records accepted by the provider's Where filter become nodes. The node and the
             // entity both take their name from the record, and the entity is built for the
             // record's own project, which may be an included project rather than the base one.
-            children.AddRange(from server in entity
+            children.AddRange(from server in servers
                               where childSelector(server)
-                              select new ServerNode(dbProvider.HierarchyProvider, nodeInfoProvider, ((server["Name"].Value)).ToString(), parentNode, AlarmServerEntity.EntityTypeName, new AlarmServerEntity(((server["ProjectName"].Value)).ToString())
+                              select new ServerNode(dbProvider.HierarchyProvider, nodeInfoProvider, server["Name"].Value.ToString(), parentNode, AlarmServerEntity.EntityTypeName, new AlarmServerEntity(server["ProjectName"].Value.ToString())
                               {
-                                  Name = ((server["Name"].Value)).ToString(),
-                                  Cluster = ((server["Cluster"].Value)).ToString(),
-                                  Comment = ((server["Comment"].Value)).ToString(), 
+                                  Name = server["Name"].Value.ToString(),
+                                  Cluster = server["Cluster"].Value.ToString(),
+                                  Comment = server["Comment"].Value.ToString(), 
                                   LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.AlarmServer.LegacyPort), 
                                   NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
                                   ServerMode = server["Mode"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.AlarmServer.ServerMode),
@@ -68,17 +68,17 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
             // PeerPort the legacy port, the reverse of the alarm server's Port and PubPort.
             const string serverIoRepository = "scanner";
             system.GetRepository(serverIoRepository)
-                .GetAllEntities(projectList, out entity)
+                .GetAllEntities(projectList, out servers)
                 .Check();
             // Unlike the other server types, I/O server nodes are given null instead of the source
             // record.
-            children.AddRange(from server in entity
+            children.AddRange(from server in servers
                               where childSelector(server)
-                              select new ServerNode(dbProvider.HierarchyProvider, nodeInfoProvider, ((server["Name"].Value)).ToString(), parentNode, IOServerEntity.EntityTypeName, new IOServerEntity(((server["ProjectName"].Value)).ToString())
+                              select new ServerNode(dbProvider.HierarchyProvider, nodeInfoProvider, server["Name"].Value.ToString(), parentNode, IOServerEntity.EntityTypeName, new IOServerEntity(server["ProjectName"].Value.ToString())
                               {
-                                  Name = ((server["Name"].Value)).ToString(),
-                                  Cluster = ((server["Cluster"].Value)).ToString(),
-                                  Comment = ((server["Comment"].Value)).ToString(),
+                                  Name = server["Name"].Value.ToString(),
+                                  Cluster = server["Cluster"].Value.ToString(),
+                                  Comment = server["Comment"].Value.ToString(),
                                   ServerPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.IOServer.ServerPort),
                                   LegacyPort = server["PeerPort"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.IOServer.LegacyPort),
                                   NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
@@ -88,15 +88,15 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
             // own default ports.
             const string serverReportRepository = "repsrv";
             system.GetRepository(serverReportRepository)
-                .GetAllEntities(projectList, out entity)
+                .GetAllEntities(projectList, out servers)
                 .Check();
-            children.AddRange(from server in entity
+            children.AddRange(from server in servers
                               where childSelector(server)
-                              select new ServerNode(dbProvider.HierarchyProvider, nodeInfoProvider, ((server["Name"].Value)).ToString(), parentNode, ReportServerEntity.EntityTypeName, new ReportServerEntity(((server["ProjectName"].Value)).ToString())
+                              select new ServerNode(dbProvider.HierarchyProvider, nodeInfoProvider, server["Name"].Value.ToString(), parentNode, ReportServerEntity.EntityTypeName, new ReportServerEntity(server["ProjectName"].Value.ToString())
                               {
-                                  Name = ((server["Name"].Value)).ToString(),
-                                  Cluster = ((server["Cluster"].Value)).ToString(),
-                                  Comment = ((server["Comment"].Value)).ToString(),
+                                  Name = server["Name"].Value.ToString(),
+                                  Cluster = server["Cluster"].Value.ToString(),
+                                  Comment = server["Comment"].Value.ToString(),
                                   LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.ReportServer.LegacyPort),
                                   NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
                                   ServerPort = server["PfPort"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.ReportServer.ServerPort),
@@ -105,15 +105,15 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
 
             const string serverTrendRepository = "trnsrv";
             system.GetRepository(serverTrendRepository)
-                .GetAllEntities(projectList, out entity)
+                .GetAllEntities(projectList, out servers)
                 .Check();
-            children.AddRange(from server in entity
+            children.AddRange(from server in servers
                                where childSelector(server)
-                               select new ServerNode(dbProvider.HierarchyProvider, nodeInfoProvider, ((server["Name"].Value)).ToString(), parentNode, TrendServerEntity.EntityTypeName, new TrendServerEntity(((server["ProjectName"].Value)).ToString())
+                               select new ServerNode(dbProvider.HierarchyProvider, nodeInfoProvider, server["Name"].Value.ToString(), parentNode, TrendServerEntity.EntityTypeName, new TrendServerEntity(server["ProjectName"].Value.ToString())
                                {
-                                   Name = ((server["Name"].Value)).ToString(),
-                                   Cluster = ((server["Cluster"].Value)).ToString(),
-                                   Comment = ((server["Comment"].Value)).ToString(),
+                                   Name = server["Name"].Value.ToString(),
+                                   Cluster = server["Cluster"].Value.ToString(),
+                                   Comment = server["Comment"].Value.ToString(),
                                    LegacyPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.TrendServer.LegacyPort),
                                    NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
                                    ServerPort = server["PfPort"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.TrendServer.ServerPort),
@@ -124,32 +124,32 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
             // copied without any default.
             const string serverEwsRepository = "ewssrv";
             system.GetRepository(serverEwsRepository)
-                .GetAllEntities(projectList, out entity)
+                .GetAllEntities(projectList, out servers)
                 .Check();
-            children.AddRange(from server in entity
+            children.AddRange(from server in servers
                               where childSelector(server)
-                              select new ServerNode(dbProvider.HierarchyProvider, nodeInfoProvider, ((server["Name"].Value)).ToString(), parentNode, EwsServerEntity.EntityTypeName, new EwsServerEntity(((server["ProjectName"].Value)).ToString())
+                              select new ServerNode(dbProvider.HierarchyProvider, nodeInfoProvider, server["Name"].Value.ToString(), parentNode, EwsServerEntity.EntityTypeName, new EwsServerEntity(server["ProjectName"].Value.ToString())
                               {
-                                  Name = ((server["Name"].Value)).ToString(),
-                                  Comment = ((server["Comment"].Value)).ToString(),
+                                  Name = server["Name"].Value.ToString(),
+                                  Comment = server["Comment"].Value.ToString(),
                                   NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
                                   ServerPort = server["Port"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.EwsServer.ServerPort),
-                                  Certificate = ((server["Cert"].Value)).ToString(),
-                                  CtApiAddress = ((server["CtApiAddr"].Value)).ToString()
+                                  Certificate = server["Cert"].Value.ToString(),
+                                  CtApiAddress = server["CtApiAddr"].Value.ToString()
                               }, server));
 
             // OPC servers carry flags and a hierarchy style rather than ports. Every flag defaults
             // to "FALSE" and the hierarchy defaults to "Flat".
             const string serverOpcRepository = "opcsrv";
             system.GetRepository(serverOpcRepository)
-                .GetAllEntities(projectList, out entity)
+                .GetAllEntities(projectList, out servers)
                 .Check();
-            children.AddRange(from server in entity
+            children.AddRange(from server in servers
                               where childSelector(server)
-                              select new ServerNode(dbProvider.HierarchyProvider, nodeInfoProvider, server["Name"].Value.ToString(), parentNode, OpcServerEntity.EntityTypeName, new OpcServerEntity(((server["ProjectName"].Value)).ToString())
+                              select new ServerNode(dbProvider.HierarchyProvider, nodeInfoProvider, server["Name"].Value.ToString(), parentNode, OpcServerEntity.EntityTypeName, new OpcServerEntity(server["ProjectName"].Value.ToString())
                               {
-                                  Name = ((server["Name"].Value)).ToString(),
-                                  Comment = ((server["Comment"].Value)).ToString(),
+                                  Name = server["Name"].Value.ToString(),
+                                  Comment = server["Comment"].Value.ToString(),
                                   NetworkAddress = server["NetAddr"] != null ? server["NetAddr"].Value.ToString().GetTrimmedSortedStringByToken(",") : null,
                                   CtrlMode = server["CtrlMode"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.CtrlMode),
                                   Field = server["Field"].Value.ToString().GetDefaultIfEmptyOrNull(DefaultEntityValues.OpcServer.Field),

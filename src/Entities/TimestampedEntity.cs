@@ -21,8 +21,7 @@ namespace JaldeMex.ConfigBrowseProvider.Entities
 
         public object Clone()
         {
-            var o = MemberwiseClone();
-            return o;
+            return MemberwiseClone();
         }
     }
 

@@ -27,17 +27,13 @@ namespace JaldeMex.ConfigBrowseProvider.HierarchyProviders
                 if (clusterNodeContextualNodes == null)
                 {
                     var isClusteredEntity = ((DynamicObject)candidateChild).GetDynamicMemberNames().Contains("Cluster", StringComparer.OrdinalIgnoreCase);
-                    var candidateClusterAsString = !isClusteredEntity ? string.Empty : (string)((dynamic)candidateChild).Cluster;
-
-                    var candidateClusterName = (string)candidateClusterAsString;
+                    var candidateClusterName = !isClusteredEntity ? string.Empty : (string)((dynamic)candidateChild).Cluster;
                     return 0 == string.Compare(candidateClusterName, clusterNodeParent.Name, StringComparison.OrdinalIgnoreCase);
                 }
                 else
                 {
                     var isClusteredEntity = ((DynamicObject)candidateChild).GetDynamicMemberNames().Contains("Cluster", StringComparer.OrdinalIgnoreCase);
-                    var candidateClusterAsString = !isClusteredEntity ? string.Empty : (string)((dynamic)candidateChild).Cluster;
-
-                    var candidateClusterName = (string)candidateClusterAsString;
+                    var candidateClusterName = !isClusteredEntity ? string.Empty : (string)((dynamic)candidateChild).Cluster;
                     // A single contextual node means there is one cluster, so every candidate
                     // belongs to it.
                     if (clusterNodeContextualNodes.Count == 1)
@@ -55,8 +51,7 @@ namespace JaldeMex.ConfigBrowseProvider.HierarchyProviders
                         }
                         else if (clusterNodeParent.Name == string.Empty)
                         {
-                            var upToTwoContextualNodes = clusterNodeContextualNodes;
-                            if (candidateClusterName != string.Empty && 0 != string.Compare(upToTwoContextualNodes[0].Name, candidateClusterName, StringComparison.OrdinalIgnoreCase))
+                            if (candidateClusterName != string.Empty && 0 != string.Compare(clusterNodeContextualNodes[0].Name, candidateClusterName, StringComparison.OrdinalIgnoreCase))
                             {
                                 return true;
                             }
@@ -102,7 +97,7 @@ namespace JaldeMex.ConfigBrowseProvider.HierarchyProviders
             if (networkAddressNodeContextualNodes == null)
             {
                 // An entity with no addresses belongs only under a node with a null or empty name.
-                return (networkAddresses.Contains(networkAddressNodeParent.Name, StringComparer.OrdinalIgnoreCase) || (!networkAddresses.Any() && string.IsNullOrEmpty(networkAddressNodeParent.Name))) ? true : false;
+                return networkAddresses.Contains(networkAddressNodeParent.Name, StringComparer.OrdinalIgnoreCase) || (!networkAddresses.Any() && string.IsNullOrEmpty(networkAddressNodeParent.Name));
             }
 
             // Server side.
@@ -115,7 +110,7 @@ namespace JaldeMex.ConfigBrowseProvider.HierarchyProviders
                 if (networkAddressNodeParent.Name != string.Empty)
                 {
                     // A named address node also takes entities that have no address at all.
-                    return (networkAddressesAsString == string.Empty || (networkAddresses.Contains(networkAddressNodeParent.Name, StringComparer.OrdinalIgnoreCase))) ? true : false;
+                    return networkAddressesAsString == string.Empty || networkAddresses.Contains(networkAddressNodeParent.Name, StringComparer.OrdinalIgnoreCase);
                 }
                 else
                 {
@@ -145,40 +140,38 @@ namespace JaldeMex.ConfigBrowseProvider.HierarchyProviders
                 }
             }
 
-            return (networkAddresses.Contains(networkAddressNodeParent.Name, StringComparer.OrdinalIgnoreCase)) ? true : false;
+            return networkAddresses.Contains(networkAddressNodeParent.Name, StringComparer.OrdinalIgnoreCase);
         });
 
         internal static ChildSelector ServerNodeChildSelector = new ChildSelector((candidateChild, serverNodeParent) =>
         {
-            string serverAsString;
+            string serverName;
             try
             {
                 // A missing Server member throws at bind time; such entities match only an
                 // empty-named server node.
-                serverAsString = (string)((dynamic)candidateChild).Server;
+                serverName = (string)((dynamic)candidateChild).Server;
             }
             catch (Microsoft.CSharp.RuntimeBinder.RuntimeBinderException)
             {
-                serverAsString = string.Empty;
+                serverName = string.Empty;
             }
-            var serverName = (string)serverAsString;
             return 0 == string.Compare(serverName, serverNodeParent.Name, StringComparison.OrdinalIgnoreCase);
         });
 
         internal static ChildSelector ComputerNodeChildSelector = new ChildSelector((candidateChild, computerNodeParent) => 
         {
-            string computerAsString;
+            string computerName;
             try
             {
                 // A missing Computer member throws at bind time; such entities match only an
                 // empty-named computer node.
-                computerAsString = (string)((dynamic)candidateChild).Computer;
+                computerName = (string)((dynamic)candidateChild).Computer;
             }
             catch(Microsoft.CSharp.RuntimeBinder.RuntimeBinderException)
             {
-                computerAsString = string.Empty;
+                computerName = string.Empty;
             }
-            var computerName = (string)computerAsString;
             return 0 == string.Compare(computerName, computerNodeParent.Name, StringComparison.OrdinalIgnoreCase);
         });
         #endregion
