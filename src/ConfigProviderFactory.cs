@@ -60,10 +60,9 @@ namespace JaldeMex.ConfigBrowseProvider
 
             // The ini path is built once as /I"path" and reused as the argument for several
             // editors. For C:\x.ini it gives /I"C:\x.ini".
-            var formattableIniPath = string.Format(CultureInfo.InvariantCulture, "/I\"{0}\"", this.iniFile.Path);
-            // Despite the name, this holds only the quoted ini path, and it is passed to the
-            // migration tool.
-            var formattableComputerSetupEditorPath = string.Format(CultureInfo.InvariantCulture, "\"{0}\"", this.iniFile.Path);
+            var iniPathArgument = string.Format(CultureInfo.InvariantCulture, "/I\"{0}\"", this.iniFile.Path);
+            // The quoted ini path alone is passed to the migration tool.
+            var quotedIniPath = string.Format(CultureInfo.InvariantCulture, "\"{0}\"", this.iniFile.Path);
 
             string licenseServerUrl;
             TryGetLicenseServerUrl(out licenseServerUrl);
@@ -110,14 +109,14 @@ namespace JaldeMex.ConfigBrowseProvider
                             new ActionDefinition { Id = "Project.MigrationTool", Parameters = new[] { new ActionParameterDefinition { Name = "Project Name Parameter" } } },
                             this.iniFile,
                             "Citect.CitectSCADA.Migration.exe",
-                            formattableComputerSetupEditorPath),
+                            quotedIniPath),
                         new CompileProjectAction(),
                         new RunCitect32Action(),
                         new LaunchCitectAppAction(
                             new ActionDefinition { Parameters = new ActionParameterDefinition[0], Id = "Config.RuntimeManager" },
                             this.iniFile,
                             "RuntimeManager.exe",
-                            formattableIniPath + " -N")
+                            iniPathArgument + " -N")
                     })
                 .Concat(new IAction[]
                     {
@@ -141,12 +140,12 @@ namespace JaldeMex.ConfigBrowseProvider
                             new ActionDefinition { Parameters = new ActionParameterDefinition[0], Id = "Config.GraphicsBuilder" },
                             this.iniFile,
                             "CtDraw32.exe",
-                            formattableIniPath),
+                            iniPathArgument),
                         new LaunchCitectAppAction(
                             new ActionDefinition { Parameters = new ActionParameterDefinition[0], Id = "Config.CicodeEditor" },
                             this.iniFile,
                             "CtCicode.exe",
-                            formattableIniPath),
+                            iniPathArgument),
                         new LaunchExternalAppAction(
                             new ActionDefinition { Parameters = new ActionParameterDefinition[0], Id = "License.LaunchLicenseManager" },
                             licenseManagerPath,
@@ -166,7 +165,7 @@ namespace JaldeMex.ConfigBrowseProvider
                             new ActionDefinition { Parameters = new ActionParameterDefinition[0], Id = "Config.EquipmentEditor" },
                             this.iniFile,
                             "MELSALIO.Scada.EquipmentEditor.exe",
-                            formattableIniPath),
+                            iniPathArgument),
                         new ImportTagsAction(),
                         new ExportTagsAction(),
                         new RefreshLinkedTagsAction(),
@@ -187,7 +186,7 @@ namespace JaldeMex.ConfigBrowseProvider
                             new ActionDefinition { Parameters = new ActionParameterDefinition[0], Id = "Config.RuntimeManager" },
                             this.iniFile,
                             "RuntimeManager.exe",
-                            formattableIniPath + " -N"),
+                            iniPathArgument + " -N"),
                         new LaunchCitectAppAction(
                             new ActionDefinition { Parameters = new[] 
                                 {
@@ -226,7 +225,7 @@ namespace JaldeMex.ConfigBrowseProvider
                             new ActionDefinition { Parameters = new ActionParameterDefinition[0], Id = "PowerSCADA.OneLineConfigUtility" },
                             this.iniFile,
                             "OneLineConfig.exe",
-                            formattableIniPath),
+                            iniPathArgument),
                         new LaunchExternalAppAction(
                             new ActionDefinition { Parameters = new ActionParameterDefinition[0], Id = "PowerSCADA.MigrationTool" },
                             this.iniFile.GetString("CTEDIT", "BIN", string.Empty),

@@ -5,7 +5,7 @@ using JaldeMex.ConfigBrowseProvider.Interfaces;
 namespace JaldeMex.ConfigBrowseProvider.Actions
 {
     /// <summary>
-    /// EquipGenActon
+    /// EquipGenAction
     /// </summary>
     internal class EquipGenAction : IAction
     {

@@ -46,10 +46,10 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                     && Directory.Exists(x["Path"].Value.ToString()))
                     .OrderBy(x => x["ProjectName"].Value.ToString(), StringComparer.OrdinalIgnoreCase))
             {
-                ProjectEntity projectManagerNode = new ProjectEntity(nodeInfoProvider, projectEntity);
+                ProjectEntity projectManagerEntity = new ProjectEntity(nodeInfoProvider, projectEntity);
                 var projectNode = new ProjectNode(dbProvider.HierarchyProvider, nodeInfoProvider,
                     projectEntity["ProjectName"].Value.ToString(),
-                    null, ProjectEntity.EntityTypeName, projectManagerNode, projectEntity);
+                    null, ProjectEntity.EntityTypeName, projectManagerEntity, projectEntity);
                 projectNodes.Add(projectNode);
             }
 
@@ -71,7 +71,7 @@ namespace JaldeMex.ConfigBrowseProvider.ChildProviders
                     .Distinct()
                     .Select(x => x["Name"].Value.ToString());
                 // Includes naming a project that was filtered out or not found are dropped.
-                var nodes = childEntities.Select(includeName => projectNodes.FirstOrDefault(node1 => node1.Name.Equals(includeName, StringComparison.OrdinalIgnoreCase))).Where(x => x != null);
+                var nodes = childEntities.Select(includeName => projectNodes.FirstOrDefault(projectNode => projectNode.Name.Equals(includeName, StringComparison.OrdinalIgnoreCase))).Where(x => x != null);
                 node.Children = new List<Node>(nodes);
             }
             return projectNodes;
